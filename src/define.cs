@@ -99,6 +99,7 @@ public class define: MonoBehaviour{
         MobData.initialize();
         
         set_initgameinfo();
+        init_purchase();
         
         Random.seed=System.DateTime.Now.Millisecond;
 
