@@ -1338,7 +1338,7 @@ public class GameLobby : GameBasic
         m_equipLv.gameObject.SetActive((item.Lv > 1 && _id.kind < 12));
         m_equipLv.text = "+ " + (item.Lv - 1);
 
-        bool enable = (item.Lv < 3 &&  _id.kind < 12);
+        bool enable = (item.Lv < 3 && (_id.kind < 12 || item.idx == 153));
         define.Instance.set_NGUIImageButton_Enable(m_smith_upgrade, enable);
 
         m_smith_gold[2].text = "" + ((enable == true) ? _id.get_upgradeprice(item) : 0);
