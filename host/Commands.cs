@@ -77,7 +77,7 @@ public class Commands
 		for (int i = 0; i <= 6; i++)
 		{
 			float t = i / 6f;
-			Input.SetTouch(new Vector2(from.x + (to.x - from.x) * t, from.y + (to.y - from.y) * t), i == 0 ? TouchPhase.Began : TouchPhase.Moved);
+			Input.SetTouch(new Vector2(from.x + (to.x - from.x) * t, from.y + (to.y - from.y) * t));
 			Engine.Step();
 		}
 		Input.Clear();

@@ -1,4 +1,5 @@
 using UnityEngine;
+using SmoothMoves;
 
 //===================================
 // GBoss
@@ -15,6 +16,8 @@ public class GBoss : GMob {
 	protected override void Awake() {
 		base.Awake();
 		m_hpbar		= GetComponentInChildren<GProgressBar>();
+		// The bar's clip is scrubbed to the health left, not played.
+		m_hpbar.GetComponent<BoneAnimation>()["progress"].speed	= 0;
 	}
 
 	public override void create_enemy(int kind, int idnr, float x, float y, float hardness) {

@@ -120,6 +120,7 @@ public class GClient : MonoBehaviour {
 				set_anim(State.Move, "walk");
 			return;
 		}
+		// Walking in to its post, it takes no target and no order.
 		if ( m_state == State.Retreat ) {
 			if ( move_to(m_post) )
 				set_anim(State.Idle, "idle");
@@ -129,11 +130,7 @@ public class GClient : MonoBehaviour {
 		if ( m_target == null ) {
 			GameObject	_target	= find_target();
 			if ( _target == null ) {
-				// With no enemy left, it goes back to its post.
-				if ( define.Instance.get_distance(transform.position, m_post) > 1f )
-					set_anim(State.Retreat, "walk");
-				else
-					set_anim(State.Idle, "idle");
+				set_anim(State.Idle, "idle");
 				return;
 			}
 			set_target(_target);

@@ -120,7 +120,6 @@ public class GPlayer : GClient {
 		m_haveto_skill	= 0;
 		m_ordermove		= false;
 		m_badstatus		= false;
-		m_pause			= false;
 		m_timer_attack	= 0;
 		m_timer_warp	= 0;
 		for(int _idx = 0; _idx < 3; _idx++) {
@@ -129,6 +128,8 @@ public class GPlayer : GClient {
 		}
 		m_events.Clear();
 		m_anim.SetMeshColor(Color.white);
+		// A battle left during a freeze leaves the hero paused.
+		set_anim_pause(false);
 		set_anim(State.Retreat, "walk");
 	}
 
@@ -198,7 +199,7 @@ public class GPlayer : GClient {
 
 	protected override void arrive_order() {
 		// Back at work: it takes again the target it had before the order, if that still lives.
-		m_target		= m_target_backup < 0 ? null : find_actor(m_atype == 1 ? m_armies : m_mobs, m_target_backup);
+		m_target		= find_actor(m_atype == 1 ? m_armies : m_mobs, m_target_backup);
 		m_target_backup	= -1;
 		find_normal_attposition();
 		set_anim(State.Idle, "idle");

@@ -16,10 +16,7 @@ public class GooglePurchase
 	public override string ToString() { return "<GooglePurchase> productId: " + productId; }
 }
 
-public class GoogleSkuInfo
-{
-	public string productId;
-}
+public class GoogleSkuInfo { }
 
 public static class GoogleIAB
 {

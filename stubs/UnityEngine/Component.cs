@@ -58,12 +58,6 @@ namespace UnityEngine
             Engine.Resume(co);
             return co;
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine co in Engine.s_coroutines)
-                if (co.m_owner == (object)this) co.m_done = true;
-        }
     }
 
     public sealed class Transform : Component
@@ -122,7 +116,6 @@ namespace UnityEngine
         internal IEnumerator m_routine;
         internal float m_waitUntil;
         internal int m_frame;
-        internal Coroutine m_waitFor;
         internal bool m_done;
     }
 }

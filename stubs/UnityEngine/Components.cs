@@ -29,10 +29,8 @@ namespace UnityEngine
             hitInfo = new RaycastHit();
             if (!enabled || !gameObject.activeInHierarchy) return false;
             Vector3 p = transform.position, s = Vector3.Scale(transform.lossyScale, Size);
-            if (Mathf.Abs(ray.origin.x - p.x) > Mathf.Abs(s.x) / 2 || Mathf.Abs(ray.origin.y - p.y) > Mathf.Abs(s.y) / 2) return false;
-            hitInfo.point = new Vector3(ray.origin.x, ray.origin.y, p.z);
-            hitInfo.distance = Mathf.Abs(p.z - ray.origin.z);
-            return hitInfo.distance <= distance;
+            return Mathf.Abs(ray.origin.x - p.x) <= Mathf.Abs(s.x) / 2 && Mathf.Abs(ray.origin.y - p.y) <= Mathf.Abs(s.y) / 2
+                && Mathf.Abs(p.z - ray.origin.z) <= distance;
         }
     }
 

@@ -12,7 +12,6 @@ namespace UnityEngine
     public static class Engine
     {
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
-        internal static readonly List<Object> s_destroyLater = new List<Object>();
         internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         internal static int s_assetDepth, s_cloneDepth, s_buildDepth;
         static readonly Dictionary<int, Action> s_scenes = new Dictionary<int, Action>();
@@ -36,7 +35,6 @@ namespace UnityEngine
             foreach (GameObject go in s_objects.ToArray()) DestroyNow(go);
             s_objects.Clear();
             s_coroutines.Clear();
-            s_destroyLater.Clear();
             s_pendingLevel = -1;
             Errors.Clear();
             FrameCount = 0;
@@ -63,7 +61,7 @@ namespace UnityEngine
         /// <summary>Every object in the scenes, active or not, in creation order (the host's show and click).</summary>
         public static GameObject[] Objects() { return Live().ToArray(); }
 
-        /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, OnGUI, destroys, a level load.</summary>
+        /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, OnGUI, then a level load.</summary>
         public static void Step()
         {
             FrameCount++;
@@ -78,7 +76,7 @@ namespace UnityEngine
             {
                 if (co.m_done || co.m_frame == FrameCount) continue;
                 if (co.m_owner.m_destroyed || !co.m_owner.gameObject.m_live) { co.m_done = true; continue; }
-                if ((co.m_waitFor == null || co.m_waitFor.m_done) && Time.time >= co.m_waitUntil) Resume(co);
+                if (Time.time >= co.m_waitUntil) Resume(co);
             }
             s_coroutines.RemoveAll(c => c.m_done);
             foreach (MonoBehaviour mb in Behaviours())
@@ -86,8 +84,6 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Behaviours())
                 if (mb.m_started) Call(mb, "OnGUI");
 
-            foreach (Object o in s_destroyLater.ToArray()) DestroyNow(o);
-            s_destroyLater.Clear();
             if (s_pendingLevel >= 0) LoadNow();
         }
 
@@ -163,14 +159,12 @@ namespace UnityEngine
         internal static void Resume(Coroutine co)
         {
             co.m_frame = FrameCount;
-            co.m_waitFor = null;
             bool more;
             try { more = co.m_routine.MoveNext(); }
             catch (Exception e) { LogException(e); more = false; }
             if (!more) { co.m_done = true; return; }
             object y = co.m_routine.Current;
             if (y is WaitForSeconds w) co.m_waitUntil = Time.time + w.m_seconds;
-            else if (y is Coroutine c) co.m_waitFor = c;
         }
 
         static MethodInfo Find(Type type, string name, Type argType)

@@ -46,8 +46,6 @@ namespace UnityEngine
             return copy;
         }
 
-        public static void Destroy(Object obj) { if (!IsNull(obj)) Engine.s_destroyLater.Add(obj); }
-
         public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)

@@ -40,12 +40,9 @@ namespace UnityEngine
     }
 
     public enum KeyCode { Escape }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
     public struct Touch
     {
         public Vector2 position { get; set; }
-        public TouchPhase phase { get; set; }
     }
 
     public static class Input
@@ -60,10 +57,10 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return s_keys.Contains(key); }
 
         /// <summary>Host side: one finger down at a screen position for the coming frames.</summary>
-        public static void SetTouch(Vector2 position, TouchPhase phase)
+        public static void SetTouch(Vector2 position)
         {
             s_touches.Clear();
-            s_touches.Add(new Touch { position = position, phase = phase });
+            s_touches.Add(new Touch { position = position });
         }
 
         public static void SetKey(KeyCode key, bool down) { if (down) s_keys.Add(key); else s_keys.Remove(key); }
@@ -128,9 +125,7 @@ namespace UnityEngine
 
     public static class GUI
     {
-        /// <summary>Nothing is drawn; the count of draws this frame is kept for the host and tests.</summary>
-        public static int drawCount;
-
-        public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords, bool alphaBlend) { drawCount++; }
+        /// <summary>Nothing is drawn.</summary>
+        public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords, bool alphaBlend) { }
     }
 }

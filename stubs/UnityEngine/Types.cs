@@ -11,10 +11,8 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public void Set(float newX, float newY) { x = newX; y = newY; }
-        public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
-        public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
+        public static float Distance(Vector2 a, Vector2 b) { return (float)Math.Sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y)); }
 
-        public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
         public override string ToString() { return string.Format("({0:0.#}, {1:0.#})", x, y); }
@@ -25,7 +23,6 @@ namespace UnityEngine
         public float x, y, z;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) : this(x, y, 0) { }
 
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
@@ -57,7 +54,6 @@ namespace UnityEngine
         public static Color green { get { return new Color(0, 1, 0); } }
         public static Color blue { get { return new Color(0, 0, 1); } }
         public static Color yellow { get { return new Color(1, 0.92f, 0.016f); } }
-        public override string ToString() { return string.Format("RGBA({0:0.##}, {1:0.##}, {2:0.##}, {3:0.##})", r, g, b, a); }
     }
 
     public struct Rect
@@ -80,11 +76,7 @@ namespace UnityEngine
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
     }
 
-    public struct RaycastHit
-    {
-        public Vector3 point;
-        public float distance;
-    }
+    public struct RaycastHit { }
 
     public static class Mathf
     {
@@ -112,6 +104,5 @@ namespace UnityEngine
         /// <summary>An int from min up to, not including, max (min when max is not above it).</summary>
         public static int Range(int min, int max) { return max <= min ? min : s_random.Next(min, max); }
 
-        public static float Range(float min, float max) { return min + (float)s_random.NextDouble() * (max - min); }
     }
 }
