@@ -13,10 +13,14 @@ public class GamePrologue : GameBasic {
 		AutoFade.Instance.stop_loading();
 	}
 
+	protected virtual void set_seen() {
+		define._prologue	= 1;
+	}
+
 	void OnClickButtonUp(string type) {
 		if ( type == "butNext" )
 		{
-			define._prologue	= 1;
+			set_seen();
 			define.Instance.save_information();
 
 			AutoFade.Instance.start_loading();
@@ -31,6 +35,6 @@ public class GamePrologue : GameBasic {
 	}
 
 	public override void did_fade_end() {
-		Debug.Log("did_fade_end : GamePrologue");
+		Debug.Log("did_fade_end : " + name);
 	}
 }

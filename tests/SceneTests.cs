@@ -105,6 +105,16 @@ public class SceneTests
 	}
 
 	[Fact]
+	public void The_ending_marks_the_game_cleared_and_goes_to_the_lobby()
+	{
+		var h = new Harness();
+		AutoFade.LoadLevel(6, 1.5f, 1.5f, Color.black);
+		h.Run("wait 4", "click butNext", "wait 4");
+		Assert.Equal(1, PlayerPrefs.GetInt("iscleared", 0));
+		Assert.NotNull(Harness.Scene<GameLobby>());
+	}
+
+	[Fact]
 	public void The_world_map_shows_open_cleared_and_locked_waves_and_links_the_worlds()
 	{
 		var h = Lobby();
