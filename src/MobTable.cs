@@ -9,7 +9,6 @@ using System.Collections.Generic;
 /// A monster kind (prefab mNN). Below 17 common, 17 calls in 18, 20 and up bosses.
 /// </summary>
 public class aMob {
-	public int			idx;
 	public int			chp;
 	public int			atk;
 	public int			def;
@@ -31,7 +30,6 @@ public class MobData {
 		for (int y = 1; y < _gridSizeY; y++)
 		{
 			aMob	_cm			= new aMob();
-			_cm.idx				= int.Parse(grid[0,y]);
 			_cm.chp				= int.Parse(grid[1,y]);
 			_cm.atk				= int.Parse(grid[2,y]);
 			_cm.def				= int.Parse(grid[3,y]);
