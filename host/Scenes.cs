@@ -25,7 +25,7 @@ public static class Scenes
 		Engine.RegisterScene(0, () => Build<GameToChange>(new Layout()));
 		Engine.RegisterScene(2, () => Build<GameTitle>(Title()));
 		Engine.RegisterScene(3, BuildLobby);
-		Engine.RegisterScene(4, () => Build<GameRuns>(Battle()));
+		Engine.RegisterScene(4, BuildBattle);
 		Engine.RegisterScene(5, () => Build<GamePrologue>(new Layout()));
 		Engine.RegisterScene(6, () => Build<GameEnding>(new Layout()));
 	}
@@ -84,6 +84,14 @@ public static class Scenes
 			}
 		}
 		new GameObject("GoogleIABEventListener").AddComponent<GoogleIABEventListener>();
+	}
+
+	/// <summary>The battle's pause panel m_panels[1] holds butResume and butEscape, clickable while it shows.</summary>
+	static void BuildBattle()
+	{
+		GameRuns runs = Build<GameRuns>(Battle());
+		foreach (string name in new[] { "butResume", "butEscape" })
+			Button(name).transform.parent = runs.m_panels[1].transform;
 	}
 
 	static void Sizes(Layout l, string list)

@@ -9,7 +9,7 @@ public class AlertMessage : MonoBehaviour {
 	//--------------------
 	static public GameObject	m_alertobject;
 	/// <summary>
-	/// Static, so every instance shares one timer, and it is only reset when it fires.
+	/// Static: one message shows at a time, and each new message starts it again.
 	/// </summary>
 	static float				m_timer_alert;
 
@@ -34,12 +34,13 @@ public class AlertMessage : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Only the newest alert is kept in m_alertobject. GameObject.Find returns the first object
-	/// with that name in the scene.
+	/// A new message takes the place of the one showing, so GameObject.Find finds the new label.
 	/// </summary>
 	static public void create_alertmessage(string msg) {
 		string iTag		= "prefabs/alertmessage";
 
+		exit_alertmessage();
+		m_timer_alert	= 0;
 		m_alertobject	= Instantiate(Resources.Load(iTag)) as GameObject;
 		m_alertobject.transform.localScale = new Vector3(define.ratiox, define.ratioy, 1);
 

@@ -1706,7 +1706,7 @@ public class GameLobby : GameBasic
                     }
 					else if(eqip.kind == 9)
 					{
-						if(define._skillLv[define._players[m_selectplayer] * 11 + 9] > 0)
+						if(define._skillLv[player * 11 + 9] > 0)
 						{
 							return true;
 						}
@@ -2571,7 +2571,7 @@ public class GameLobby : GameBasic
         }
 
         // magic-ticket
-        if (m_sourceslot >= 0 && define._inven[m_sourceslot].idx == 153)
+        if (m_sourceslot >= 0 && m_selectslot == define._inven[m_sourceslot] && m_selectslot.idx == 153)
         {
             onClickMagicTicket();
             return;

@@ -641,10 +641,9 @@ public class GameRuns : GameBasic
 	}
 
 	void update_skill() {
-		if(GPlayer.m_selecthero == null) return;
-		GPlayer scr = GPlayer.m_selecthero.GetComponent<GPlayer>();
+		GPlayer scr = (GPlayer.m_selecthero == null) ? null : GPlayer.m_selecthero.GetComponent<GPlayer>();
 
-		for(int ii = 0 ; ii < 3 ; ii++) {
+		for(int ii = 0 ; scr != null && ii < 3 ; ii++) {
 			// touch button update
 			if(scr.m_activeskill[ii].Lv > 0) {
 				m_slidActiveskill[ii].sliderValue = 1f - scr.m_timer_skill[ii] / scr.m_activeskill[ii].cooltime;
@@ -675,7 +674,7 @@ public class GameRuns : GameBasic
 					for(int ii = 0 ; ii < cadskill.Length ; ii++) {
 						if(cadskill[ii] == m_startskillidx) {
 							ist = 1;
-							if(scr.is_frontage(scr.m_target, scr.m_range)) {
+							if(m_skillbeginner.is_frontage(m_skillbeginner.m_target, m_skillbeginner.m_range)) {
 								ist = 2;
 							}
 							break;
@@ -683,7 +682,7 @@ public class GameRuns : GameBasic
 					}
 					m_startskillidx = 0;
 					if(ist == 1) {
-						scr.m_haveto_skill = m_skillindex+1;
+						m_skillbeginner.m_haveto_skill = m_skillindex+1;
 						m_landscape_color_white = true;
 						set_actors_animpause(false);
 					} else {
@@ -1320,7 +1319,7 @@ public class GameRuns : GameBasic
 	}
 
 	void onClickPause(bool snd = true) {
-		if(m_state == GameState.Pause) return;
+		if(m_state != GameState.Run) return;
 		Time.timeScale = 0.0f;
 		if(snd) play_wave(2);
 		m_state = GameState.Pause;

@@ -46,6 +46,10 @@ public class BattleTests
 		Assert.NotNull(hero.m_target);
 		Until(h, () => Harness.Scene<GameRuns>() != null && GameRuns.m_state == GameRuns.GameState.GameClear, 120);
 		Assert.NotNull(GameObject.Find("gameclear(Clone)"));
+		// no pause on the clear screen, so no resume that would clear and pay again
+		h.Run("click butPause", "click butResume", "wait 1");
+		Assert.Equal(GameRuns.GameState.GameClear, GameRuns.m_state);
+		Assert.Equal(2, h.Log.Split("Game Clear!!!").Length);
 		Assert.Equal(GClient.State.Victory, hero.m_state);
 		Assert.Equal(coin + 40, define._coin);
 		Assert.Equal(catnip + 3, define._catnip);
@@ -97,7 +101,7 @@ public class BattleTests
 	[Fact]
 	public void A_skill_cools_down_then_its_button_freezes_the_field_and_the_skill_lands()
 	{
-		var h = Battle();
+		var h = Battle(0, () => define._players[1] = 2);
 		GPlayer knight = Hero(0);
 		GameRuns runs = Harness.Scene<GameRuns>();
 		float cooltime = knight.m_activeskill[0].cooltime;
@@ -144,6 +148,20 @@ public class BattleTests
 		Assert.Equal(0f, GameRuns.m_timer_skillrunning);
 		Assert.NotEqual(GClient.State.Skill00, knight.m_state);
 		Assert.True(runs.m_slidActiveskill[0].gameObject.activeSelf);
+
+		// a skill that needs its target in front is held for the hero that began it while another is
+		// picked, and its freeze runs out when no hero is picked
+		GPlayer spear = Hero(1);
+		Until(h, () => spear.m_target != null);
+		spear.transform.position = spear.m_target.transform.position + new Vector3(300, 0, 0);
+		spear.m_timer_skill[0] = spear.m_activeskill[0].cooltime;
+		h.Run("tap army02(Clone)", "click butActiveSkill0", "wait 0.48", "tap army00(Clone)", "wait 0.5");
+		Assert.Same(knight.gameObject, GPlayer.m_selecthero);
+		Assert.Equal(new[] { 1, 0 }, new[] { spear.m_haveto_skill, knight.m_haveto_skill });
+		knight.set_damage(null, knight.m_chp + knight.m_def);
+		Until(h, () => spear.m_state == GClient.State.Skill00, 10);
+		Until(h, () => GameRuns.m_timer_skillrunning == 0f, 3);
+		Until(h, () => GameRuns.m_state == GameRuns.GameState.GameClear, 120);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -191,6 +209,8 @@ public class BattleTests
 
 		Until(h, () => GameRuns.m_state == GameRuns.GameState.Failed);
 		Assert.NotNull(GameObject.Find("gamefailed(Clone)"));
+		h.Run("click butPause");
+		Assert.Equal(GameRuns.GameState.Failed, GameRuns.m_state);
 		Assert.Equal(0, define._waveclear[0]);
 		h.Run("wait 10");
 		Assert.NotNull(Harness.Scene<GameLobby>());

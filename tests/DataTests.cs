@@ -145,6 +145,8 @@ public class DataTests
 	public void BattleData_Reloads_AfterABattleEmptiedIt()
 	{
 		BattleData.initialize();
+		// the first spawn of a battle takes maxno monsters off its list
+		Assert.All(BattleData.arrays, b => Assert.True(b.mobs.Count >= b.maxno));
 		int count = BattleData.arrays.Count;
 		aBattle first = BattleData.arrays[0];
 		int mobs = first.mobs.Count;

@@ -67,9 +67,10 @@ public class SceneTests
 		Assert.True(Harness.Scene<GameTitle>().m_panels[3].gameObject.activeSelf);
 		h.Run("click butLinkAlice");
 		Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=", h.Log);
-		h.Run("network off", "click butLinkEternity");
+		// a second message takes the first one's place with a fresh timer
+		h.Run("network off", "click butLinkEternity", "wait 1", "click butLinkEternity", "wait 2");
 		Assert.StartsWith("Connect Failed.", GameObject.Find("strCommentMessage").GetComponent<UISysFontLabel>().Text);
-		h.Run("wait 3", "click butMoreGameCancel");
+		h.Run("wait 1", "click butMoreGameCancel");
 		Assert.Null(GameObject.Find("strCommentMessage"));
 		Assert.False(Harness.Scene<GameTitle>().m_panels[3].gameObject.activeSelf);
 	}
@@ -216,6 +217,8 @@ public class SceneTests
 		Assert.Equal(0, define._playeritem[3].idx);
 		Assert.Equal(121, define._inven[5].idx);
 
+		// the ticket in inventory slot 0 is not the selected equip slot 0
+		define._inven[0] = ItemSlot.create(153);
 		h.Run("tap butSlot_e0", "click butSmithUpgrade");
 		Assert.Equal(2, define._playeritem[0].Lv);
 		Assert.Equal(100000 - next.get_upgradeprice(ItemSlot.create(next.idx)), define._coin);
@@ -224,12 +227,18 @@ public class SceneTests
 		Assert.Equal(new[] { 3, 0, 0, 1 }, new[] { ranked.rank, ranked.kind, ranked.cls, define._playeritem[0].Lv });
 		Assert.Equal("" + GameObject.Find("army00(Clone)").GetComponent<GPlayer>().m_atk, lobby.m_smith_str_status[0].Text);
 
-		define._inven[2] = ItemSlot.create(153);
-		h.Run("tap butSlot_i2", "click butSmithUpgrade", "click butSlot_e0");
+		h.Run("tap butSlot_i0", "click butSmithUpgrade", "click butSlot_e0");
 		Assert.Equal(define.Instance.get_string(613), GameObject.Find("strComment").GetComponent<UISysFontLabel>().Text);
 		h.Run("click butAlertYES");
 		Assert.True(define._playeritem[0].opvalue[0] > 0);
-		Assert.Equal(0, define._inven[2].idx);
+		Assert.Equal(0, define._inven[0].idx);
+
+		// hero 0 may wear kind 9 by its own skill slot 9, whichever hero is picked
+		define._skillLv[9] = 1;
+		define._inven[4] = ItemSlot.create(78);
+		h.Run("click butSmithPlayer1", "tap butSlot_i4");
+		Assert.False(lobby.m_smith_hero_disable[0].gameObject.activeSelf);
+		Assert.True(lobby.m_smith_hero_disable[1].gameObject.activeSelf);
 		Assert.Empty(Engine.Errors);
 	}
 
