@@ -90,6 +90,7 @@ public class AlertWindow	: MonoBehaviour {
 	static void create_alertview(string msg) {
 		string iTag		= "prefabs/alertwindow";
 
+		exit_alertwindow();
 		m_alertobject	= Instantiate(Resources.Load(iTag)) as GameObject;
 		m_alertobject.transform.localScale = new Vector3(define.ratiox, define.ratioy, 1);
 

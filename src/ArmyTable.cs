@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 //===================================
 // ArmyTable
@@ -51,8 +52,8 @@ public class ArmyData {
 			}
 			_ca.cost			= int.Parse(grid[6,y]);
 			_ca.atype			= int.Parse(grid[7,y]);
-			_ca.range			= float.Parse(grid[8,y]);
-			_ca.speed			= float.Parse(grid[9,y]);
+			_ca.range			= float.Parse(grid[8,y], CultureInfo.InvariantCulture);
+			_ca.speed			= float.Parse(grid[9,y], CultureInfo.InvariantCulture);
 			_ca.chp				= int.Parse(grid[10,y]);
 			_ca.atk				= int.Parse(grid[11,y]);
 			_ca.def				= int.Parse(grid[12,y]);

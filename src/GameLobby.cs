@@ -427,7 +427,7 @@ public class GameLobby : GameBasic
         {
             Vector3 touchpos;
 
-            touchpos = Input.touches[0].position;
+            touchpos = (Input.touchCount > 0) ? (Vector3)Input.touches[0].position : Input.mousePosition;
 
             if (m_touchdown == false)
             {
@@ -587,7 +587,7 @@ public class GameLobby : GameBasic
         {
             Vector3 touchpos;
 
-            touchpos = Input.touches[0].position;
+            touchpos = (Input.touchCount > 0) ? (Vector3)Input.touches[0].position : Input.mousePosition;
 
             if (m_touchdown == false)
             {
@@ -2470,7 +2470,7 @@ public class GameLobby : GameBasic
 
     void onClickShopBuySell()
     {
-		if(m_sourceslot < 0)
+		if(m_sourceslot < 0 || m_selectslot.idx == 0)
 		{
 			return;
 		}
@@ -2738,6 +2738,7 @@ public class GameLobby : GameBasic
 
             define._holdheros[idx] = 0;
 
+            if (define.Instance.m_players[newindex] != null) DestroyImmediate(define.Instance.m_players[newindex]);
             define.Instance.m_players[newindex] = Instantiate(Resources.Load(string.Format("prefabs/army{0:00}", define._players[newindex]))) as GameObject;
             define.Instance.m_players[newindex].SetActive(false);
             DontDestroyOnLoad(define.Instance.m_players[newindex]);

@@ -577,7 +577,7 @@ public class GameRuns : GameBasic
 						// create_enemy succeeded, so a capped spawn is retried later.
 						if(ba.isturn == 0) {
 							ba.isturn = 1;
-							for(int ii = 0 ; ii < ba.maxno ; ii++) {
+							for(int ii = 0 ; ii < ba.maxno && ba.mobs.Count > 0 ; ii++) {
 								int idx = ba.mobs[0];
 								if(create_enemy(idx, true) != null) {
 									ba.mobs.RemoveAt(0);

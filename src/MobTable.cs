@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 //===================================
 // MobTable
@@ -33,8 +34,8 @@ public class MobData {
 			_cm.chp				= int.Parse(grid[1,y]);
 			_cm.atk				= int.Parse(grid[2,y]);
 			_cm.def				= int.Parse(grid[3,y]);
-			_cm.speed			= float.Parse(grid[4,y]);
-			_cm.range			= float.Parse(grid[5,y]);
+			_cm.speed			= float.Parse(grid[4,y], CultureInfo.InvariantCulture);
+			_cm.range			= float.Parse(grid[5,y], CultureInfo.InvariantCulture);
 
 			arrays.Add(_cm);
 		}

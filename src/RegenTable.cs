@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 //===================================
 // RegenTable
@@ -74,7 +75,7 @@ public class RegenData {
 			warsno				= new List<int>(split_numbers(grid[7,y]));
 			awardcoin			= int.Parse(grid[8,y]);
 			awardcatnip			= int.Parse(grid[9,y]);
-			hardness			= float.Parse(grid[10,y]);
+			hardness			= float.Parse(grid[10,y], CultureInfo.InvariantCulture);
 			shoprank			= int.Parse(grid[11,y]);
 			break;
 		}

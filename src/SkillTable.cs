@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 //===================================
 // SkillTable
@@ -69,10 +70,10 @@ public class SkillData {
 		{
 			aSkill	_cs			= new aSkill();
 			_cs.idx				= int.Parse(grid[0,y]);
-			_cs.cooltime		= float.Parse(grid[2,y]);
+			_cs.cooltime		= float.Parse(grid[2,y], CultureInfo.InvariantCulture);
 			_cs.image			= grid[3,y];
 			_cs.kind			= int.Parse (grid[4,y]);
-			_cs.runtime			= float.Parse(grid[5,y]);
+			_cs.runtime			= float.Parse(grid[5,y], CultureInfo.InvariantCulture);
 			
 			// Values are separated by underscores. More than three of them throws
 			// IndexOutOfRangeException.
@@ -83,7 +84,7 @@ public class SkillData {
 			string[]	_sedigts = define.Instance.split_string("_", grid[7,y]);
 			for(int i = 0; i < _sedigts.Length; i++) {
 				// Stored values are percentages, so "150" becomes 1.5.
-				_cs.point[i]	= float.Parse(_sedigts[i]) * 0.01f;
+				_cs.point[i]	= float.Parse(_sedigts[i], CultureInfo.InvariantCulture) * 0.01f;
 			}
 			
 			arrays.Add(_cs);

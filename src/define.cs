@@ -257,10 +257,10 @@ public class define: MonoBehaviour{
         button.hoverSprite= normal;
         button.pressedSprite=pressed;
 
-        button.target.spriteName=normal;
-        button.target.MakePixelPerfect();
-
         if(button2!=null){
+            button.target.spriteName=normal;
+            button.target.MakePixelPerfect();
+
             button2.transform.localScale=new Vector3(scalex,scaley,1);
             Vector3 vec2=button2.transform.localPosition;
             vec2.x=posx;vec2.y=posy;
@@ -712,7 +712,7 @@ public class define: MonoBehaviour{
         return false;
     }
     
-    public void GetBezierCurv3D(Vector3 outv, Vector3 p1,Vector3 p2,Vector3 p3,float t)
+    public void GetBezierCurv3D(ref Vector3 outv, Vector3 p1,Vector3 p2,Vector3 p3,float t)
     {
         float tt=t*t;
         float u=1.0f - t;

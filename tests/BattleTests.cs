@@ -35,6 +35,7 @@ public class BattleTests
 	public void The_first_wave_is_fought_through_to_the_clear_which_pays_and_saves()
 	{
 		var h = Battle();
+		BattleData.arrays[0].maxno = 4;	// its list holds 3
 		GPlayer hero = Hero(0);
 		Assert.Equal(new Vector3(480, -320, 100), hero.transform.position);
 		Assert.Equal(GClient.State.Idle, hero.m_state);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Collections.Generic;
@@ -31,6 +32,17 @@ public class DataTests
 		Assert.Equal(12, ArmyData.arrays.Count);
 		Assert.Equal(29, MobData.arrays.Count);
 		Assert.Equal(Enumerable.Range(1, SkillData.arrays.Count), SkillData.arrays.Select(s => s.idx));
+
+		// the tables' decimal points read the same on a device whose locale writes a decimal comma
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			SkillData.arrays.Clear();
+			SkillData.initialize();
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
+		Assert.Equal(1.2f, SkillData.getskill(1).runtime);
 	}
 
 	[Fact]

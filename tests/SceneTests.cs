@@ -194,7 +194,7 @@ public class SceneTests
 		Assert.Equal(before + sell, define._coin);
 		h.Run("tap m_butslot_shop_shop[1]", "click butBuySell");
 		Assert.Equal(GameLobby.m_update_shoplist[1].idx, define._inven[0].idx);
-		h.Run("tap m_butslot_shop_inven[0]", "click butBuySell");
+		h.Run("tap m_butslot_shop_inven[0]", "click butBuySell", "click butBuySell");
 		Assert.Equal(0, define._inven[0].idx);
 		Assert.Empty(Engine.Errors);
 	}
@@ -258,7 +258,8 @@ public class SceneTests
 		h.Run("click butSelectHeroCur0");
 		Assert.Equal(new[] { 1, 3 }, define._players.ToArray());
 		Assert.Equal(1, define._holdheros[0]);
-		h.Run("click butSelectHeroCur3", "click butAlertYES");
+		h.Run("click butSelectHeroCur3", "click butSelectHeroCur3", "click butAlertYES");
+		Assert.Null(GameObject.Find("alertwindow(Clone)"));
 		Assert.Equal(4, define._playercount);
 		Assert.Equal(10000 - ArmyData.arrays[3].cost - 2000, define._coin);
 		h.Run("click butBackFromHome");
