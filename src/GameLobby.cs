@@ -1217,8 +1217,8 @@ public class GameLobby : GameBasic
             if (define._playeritem[playeridx * 4 + _id.cls].idx > 0)
             {
                 ItemSlot eiquip = define._playeritem[playeridx * 4 + _id.cls];
-                aItem oteeiquip = ItemData.arrays[eiquip.idx - 1];
-                comp = oteeiquip.def > 0 ? oteeiquip.get_def(eiquip.Lv) : oteeiquip.get_atk(eiquip.Lv);
+                aItem equipitem = ItemData.arrays[eiquip.idx - 1];
+                comp = equipitem.def > 0 ? equipitem.get_def(eiquip.Lv) : equipitem.get_atk(eiquip.Lv);
             }
 
             if (enableput && myvalue > comp && _id.kind < 12)
@@ -1360,8 +1360,8 @@ public class GameLobby : GameBasic
                 if (define._playeritem[playeridx * 4 + _id.cls].idx > 0)
                 {
                     ItemSlot eiquip = define._playeritem[playeridx * 4 + _id.cls];
-                    aItem oteeiquip = ItemData.arrays[eiquip.idx - 1];
-                    comp = oteeiquip.def > 0 ? oteeiquip.get_def(eiquip.Lv) : oteeiquip.get_atk(eiquip.Lv);
+                    aItem equipitem = ItemData.arrays[eiquip.idx - 1];
+                    comp = equipitem.def > 0 ? equipitem.get_def(eiquip.Lv) : equipitem.get_atk(eiquip.Lv);
                 }
 
                 if (enableput && myvalue > comp)
@@ -2584,11 +2584,11 @@ public class GameLobby : GameBasic
             return;
         }
 
-        int machinePrice = _id.get_upgradeprice(m_selectslot);
+        int upgradeprice = _id.get_upgradeprice(m_selectslot);
 
-        if (define._coin >= machinePrice) // 업그레이드 요구값.
+        if (define._coin >= upgradeprice) // 업그레이드 요구값.
         {
-            define._coin -= machinePrice;
+            define._coin -= upgradeprice;
 
             set_shoptext();
 
@@ -2597,11 +2597,11 @@ public class GameLobby : GameBasic
 			bool change = false;
             if (m_selectslot.Lv > 2 && _id.rank < 7)
             {
-                int maxrank = _id.rank + 1;
+                int nextrank = _id.rank + 1;
 
                 foreach (aItem next in ItemData.arrays)
                 {
-                    if (next.rank == maxrank && next.kind == _id.kind && next.cls == _id.cls)
+                    if (next.rank == nextrank && next.kind == _id.kind && next.cls == _id.cls)
                     {
                         m_selectslot.idx = next.idx;
                         m_selectslot.Lv = 1;

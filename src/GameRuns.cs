@@ -144,8 +144,8 @@ public class GameRuns : GameBasic
 			panel.transform.localScale = new Vector3(define.ratiox, define.ratioy, 1f);
 		}
 
-		GameObject obj_m_landspace = Instantiate(Resources.Load(string.Format("prefabs/landscape{0:00}", m_regen.landno))) as GameObject;
-		m_landspace = obj_m_landspace.GetComponent<EasyMotion2D.SpriteRenderer>();
+		GameObject landscape = Instantiate(Resources.Load(string.Format("prefabs/landscape{0:00}", m_regen.landno))) as GameObject;
+		m_landspace = landscape.GetComponent<EasyMotion2D.SpriteRenderer>();
 
 		m_herofocus = Instantiate(Resources.Load("prefabs/herochoiced")) as GameObject;
 		m_herofocus.SetActive(false);
@@ -1219,11 +1219,11 @@ public class GameRuns : GameBasic
 		if(per < 4) { // reward star jewel
 			// These are per-jewel weights, one for each item 121 and up, each raised by the world
 			// number. Entries that stay zero or negative add no copies.
-			int[] cycle = { 6, 0,0, 6,0,6,0,6,0,6,0,-1, 6, 0,-1, -1, 6, 0, -2,-2 };
+			int[] weights = { 6, 0,0, 6,0,6,0,6,0,6,0,-1, 6, 0,-1, -1, 6, 0, -2,-2 };
 			List<int> targets = new List<int>();
-			for(int ic = 0 ; ic < cycle.Length ; ic++) {
-				cycle[ic] += m_worldno;
-				for(int i = 0 ; i < cycle[ic] ; i++) {
+			for(int ic = 0 ; ic < weights.Length ; ic++) {
+				weights[ic] += m_worldno;
+				for(int i = 0 ; i < weights[ic] ; i++) {
 					targets.Add(ic+121);
 				}
 			}
