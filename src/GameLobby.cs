@@ -825,7 +825,7 @@ public class GameLobby : GameBasic
         {
             m_timer_catcry = 0.0f;
 
-            define.Instance.PlayWave(base.audio, m_snd[7 + UnityEngine.Random.Range(0, 5)]);
+            define.Instance.PlayWave(audio, m_snd[7 + UnityEngine.Random.Range(0, 5)]);
         }
 
         m_timer_coinerror += Time.deltaTime;
@@ -3137,7 +3137,7 @@ public class GameLobby : GameBasic
 	{
 		if(idx < m_snd.Length)
 		{
-			define.Instance.PlayWave(base.audio, m_snd[idx]);
+			define.Instance.PlayWave(audio, m_snd[idx]);
 		}
 	}
 	

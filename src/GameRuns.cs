@@ -620,7 +620,7 @@ public class GameRuns : GameBasic
 
 	public override void run_skillanim(GPlayer plr, int indexskill) {
 		set_landscape_color(0.5f, 0.5f, 0.5f);
-		plr.set_anim((GClient.State)(GClient.State.Skill00 + indexskill), "skill"+indexskill);
+		plr.set_anim(GClient.State.Skill00 + indexskill, "skill"+indexskill);
 
 		m_timer_skillrunning = plr.m_activeskill[indexskill].runtime;
 		int idx = plr.m_activeskill[indexskill].idx;
@@ -1146,7 +1146,7 @@ public class GameRuns : GameBasic
 				play_wave(2);
 				GameObject target = check_touch_actor(scr.m_atype == 1 ? "Army" : "Mob");
 				if(target != null) {
-					if(target.gameObject != scr.m_target) {
+					if(target != scr.m_target) {
 						scr.set_target(target);
 						if(scr.m_atype > 0) {
 							scr.set_anim(GClient.State.Idle, "idle");

@@ -23,8 +23,8 @@ public class define: MonoBehaviour{
     static public int screenheight=640;
     static public int screenhalfx=screenwidth/2;
     static public int screenhalfy=screenheight/2;
-    static public float ratiox=((float)screenwidth/960.0f);
-    static public float ratioy=((float)screenheight/640.0f);
+    static public float ratiox=(screenwidth/960.0f);
+    static public float ratioy=(screenheight/640.0f);
     static public float rbd=0.5f;
 
     static public bool _appstarted=false;
@@ -90,8 +90,8 @@ public class define: MonoBehaviour{
         
         screenhalfx=screenwidth/2;
         screenhalfy=screenheight/2;
-        ratiox=((float)screenwidth/960.0f);
-        ratioy=((float)screenheight/640.0f);
+        ratiox=(screenwidth/960.0f);
+        ratioy=(screenheight/640.0f);
 
         ItemData.initialize();
         ArmyData.initialize();
@@ -675,9 +675,7 @@ public class define: MonoBehaviour{
     public int GetIndexFromString(string str,string token)
     {
         string strnew=str.TrimStart(token.ToCharArray());
-        int number= int.Parse(strnew);
-        
-        return number ;
+        return int.Parse(strnew);
     }
     
     public static bool GetFlag(uint flag, uint c)
