@@ -783,7 +783,7 @@ public class GameRuns : GameBasic
 			// For each target, this collects up to 10 actors aiming at it. If several attackers
 			// share one target, each takes the nearest free slot of the four around it, so no two
 			// stand in the same place.
-			for(int ll = 0 ; ll < 10 ; ll++) m_selection[ll] = null;
+			for(int ll = 0 ; ll < m_selection.Length ; ll++) m_selection[ll] = null;
 
 			foreach(GameObject s in srcs) {
 				int icount = 0;
